@@ -52,7 +52,7 @@ namespace DesktopDict
 		/// Shared across instances; it advances by one per sequential reminder and wraps to zero
 		/// after the last row.
 		/// </summary>
-		private static int sequentailCounter = 0;
+		private static int sequentailCounter = 1;
 
 		/// <summary>
 		/// Static so other forms can read the chosen dictionary without holding a reference to this
@@ -505,6 +505,7 @@ namespace DesktopDict
 		{
 			ThreadStart invokeMetod = new ThreadStart(ShowReminder);
 			reminderThread = new Thread(invokeMetod);
+			reminderThread.SetApartmentState(ApartmentState.STA);
 			reminderThread.Start();
 
 		}
@@ -541,8 +542,8 @@ namespace DesktopDict
 				}
 				else
 				{
-                    // On wrap the counter resets but index stays 0, so the first row is shown and
-                    // the next call shows row 0 again.
+                    // On wrap index stays 0, so the first row is shown and the counter moves on to
+                    // the second.
                     if (sequentailCounter < wordDS.Tables[0].Rows.Count)
                     {
                         index = sequentailCounter;
@@ -550,7 +551,7 @@ namespace DesktopDict
                     }
                     else
                     {
-                        sequentailCounter = 0;
+                        sequentailCounter = 1;
                     }       
 				}
                 word = wordDS.Tables[0].Rows[index][COLUMN_NAME].ToString();                
