@@ -52,7 +52,7 @@ namespace DesktopDict
 		/// Shared across instances; it advances by one per sequential reminder and wraps to zero
 		/// after the last row.
 		/// </summary>
-		private static int sequentailCounter = 1;
+		private static int sequentailCounter = 0;
 
 		/// <summary>
 		/// Static so other forms can read the chosen dictionary without holding a reference to this
