@@ -334,6 +334,7 @@ namespace DesktopDict
 			frm.WordToSearch = word;
 			frm.RunTheBrowser();
 			frm.ShowDialog();
+			frm.Dispose();
 		}
 
 		private void AddWordToLocalDic(string word)

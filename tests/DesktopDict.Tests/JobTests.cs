@@ -270,7 +270,8 @@ namespace DesktopDict.Tests
 		}
 
 		/// <summary>
-		/// Runs action while a timer closes each dialog it opens, on whatever thread, and returns them.
+		/// Runs action while a timer closes each dialog it opens, on whatever thread, and returns them
+		/// once each is hidden, and a lookup also disposed, so that its thread is done with it.
 		/// </summary>
 		private static List<Form> Dialogs(Action action)
 		{
@@ -290,7 +291,7 @@ namespace DesktopDict.Tests
 			};
 			closer.Start();
 			action();
-			for (int i = 0; i < 100 && (opened.Count == 0 || opened.Any(dialog => dialog.Visible)); i++)
+			for (int i = 0; i < 100 && (opened.Count == 0 || opened.Any(dialog => dialog.Visible || dialog is frmFind && !dialog.IsDisposed)); i++)
 			{
 				Application.DoEvents();
 				Thread.Sleep(50);
