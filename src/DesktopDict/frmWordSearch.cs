@@ -475,6 +475,7 @@ namespace DesktopDict
 			// Matches the 30 Ms menu item marked as default on the next line.
 			delaySpan = new TimeSpan(0,30,0);
 			mnu30M.DefaultItem = true;
+			SpanThreadToShowReminder();
 		}
 
 		private void CreateDataSet()

@@ -54,7 +54,7 @@ namespace DesktopDict.Tests
 				words.WriteXml(WordsPath);
 				using (frmWordSearch started = new frmWordSearch())
 				{
-					started.Show();
+					Assert.Equal(new[] { "PEAR - Encarta Dictionary" }, Dialogs(started.Show).Select(Caption));
 					Dialogs(() => Enter(started, "apple"));
 				}
 				Assert.Equal(new[] { "PEAR", "APPLE" }, KeptWords());
@@ -233,14 +233,16 @@ namespace DesktopDict.Tests
 				Thread.Sleep(50);
 				started = Application.OpenForms.OfType<frmWordSearch>().FirstOrDefault(f => f.IsHandleCreated);
 			}
+			// The reminder that opens at start is closed first; see the README on Mono's Exit.
+			started.Invoke(new MethodInvoker(() => Dialogs(() => { })));
 			started.Invoke(new MethodInvoker(() => Click(started, "Exit")));
 			Assert.True(program.Join(10000));
 			File.Delete(WordsPath);
 		}
 
 		/// <summary>
-		/// Runs a test on one STA thread, as Program runs the form: a new Words.xml, the form shown,
-		/// and nothing left behind.
+		/// Runs a test on one STA thread, as Program runs the form: a new Words.xml, the form shown
+		/// and the reminder that it opens at once closed, and nothing left behind.
 		/// </summary>
 		private static void Job(Action<frmWordSearch> test)
 		{
@@ -252,7 +254,7 @@ namespace DesktopDict.Tests
 				frmWordSearch form = new frmWordSearch();
 				try
 				{
-					form.Show();
+					Dialogs(form.Show);
 					test(form);
 				}
 				catch (Exception e)
