@@ -43,6 +43,10 @@ namespace DesktopDict
 		private System.ComponentModel.IContainer components;
 
 		private DataSet wordDS = null;
+		/// <summary>
+		/// Guards wordDS, which the UI thread and the reminder thread both read and write.
+		/// </summary>
+		private object wordDSLock = new object();
 		private string COLUMN_NAME = "Word";
 		private bool formExists = true;
 		private System.Threading.Thread reminderThread = null;
@@ -346,6 +350,7 @@ namespace DesktopDict
 			else
 				return;
 
+			lock (wordDSLock)
 			if (wordDS != null && wordDS.Tables.Count > 0)
 			{
 				// Single quotes are doubled so a word like O'CLOCK does not break the filter
@@ -532,6 +537,7 @@ namespace DesktopDict
 		private string GetWordToShowMeaning()
 		{
 			string word = string.Empty;
+			lock (wordDSLock)
 			if (wordDS != null && wordDS.Tables.Count > 0 && wordDS.Tables[0].Rows.Count > 0)
 			{
 				int index = 0;
