@@ -519,19 +519,19 @@ namespace DesktopDict
 
 		private void ShowReminder()
 		{
-			string word = GetWordToShowMeaning();
-			if (word != string.Empty &&  word.Length > 0)
-				FindMeaning(word);
+			do
+			{
+				string word = GetWordToShowMeaning();
+				if (word != string.Empty &&  word.Length > 0)
+					FindMeaning(word);
 
-			Application.DoEvents();
-			// Set after the first reminder, so the thread only stops blocking process exit from
-			// its second cycle on.
-			reminderThread.IsBackground = true;
-			System.Threading.Thread.Sleep(delaySpan);
-			// Each cycle recurses instead of looping, so the stack grows by one frame per
-			// reminder.
-			if (!isReminderStopped)
-				ShowReminder();
+				Application.DoEvents();
+				// Set after the first reminder, so the thread only stops blocking process exit from
+				// its second cycle on.
+				reminderThread.IsBackground = true;
+				System.Threading.Thread.Sleep(delaySpan);
+			}
+			while (!isReminderStopped);
 		}
 
 		private string GetWordToShowMeaning()
