@@ -56,7 +56,7 @@ namespace DesktopDict
 		/// Shared across instances; it advances by one per sequential reminder and wraps to zero
 		/// after the last row.
 		/// </summary>
-		private static int sequentailCounter = 0;
+		private static int sequentialCounter = 0;
 
 		/// <summary>
 		/// Static so other forms can read the chosen dictionary without holding a reference to this
@@ -552,14 +552,14 @@ namespace DesktopDict
 				{
                     // On wrap index stays 0, so the first row is shown and the counter moves on to
                     // the second.
-                    if (sequentailCounter < wordDS.Tables[0].Rows.Count)
+                    if (sequentialCounter < wordDS.Tables[0].Rows.Count)
                     {
-                        index = sequentailCounter;
-                        sequentailCounter++;
+                        index = sequentialCounter;
+                        sequentialCounter++;
                     }
                     else
                     {
-                        sequentailCounter = 1;
+                        sequentialCounter = 1;
                     }       
 				}
                 word = wordDS.Tables[0].Rows[index][COLUMN_NAME].ToString();                
