@@ -463,7 +463,7 @@ namespace DesktopDict
 				reminderThread = null;
 			}
 			else
-				SpanThreadToShowReminder();
+				SpawnThreadToShowReminder();
 		}
 
 		private void menuItem4_Click(object sender, System.EventArgs e)
@@ -480,7 +480,7 @@ namespace DesktopDict
 			// Matches the 30 Ms menu item marked as default on the next line.
 			delaySpan = new TimeSpan(0,30,0);
 			mnu30M.DefaultItem = true;
-			SpanThreadToShowReminder();
+			SpawnThreadToShowReminder();
 		}
 
 		private void CreateDataSet()
@@ -508,7 +508,7 @@ namespace DesktopDict
 			return Application.StartupPath + @"\Words.xml";
 		}
 
-		private void SpanThreadToShowReminder()
+		private void SpawnThreadToShowReminder()
 		{
 			ThreadStart invokeMetod = new ThreadStart(ShowReminder);
 			reminderThread = new Thread(invokeMetod);
