@@ -510,8 +510,7 @@ namespace DesktopDict
 
 		private void SpawnThreadToShowReminder()
 		{
-			ThreadStart invokeMetod = new ThreadStart(ShowReminder);
-			reminderThread = new Thread(invokeMetod);
+			reminderThread = new Thread(new ThreadStart(ShowReminder));
 			reminderThread.SetApartmentState(ApartmentState.STA);
 			reminderThread.Start();
 
