@@ -573,21 +573,21 @@ namespace DesktopDict
 				return;
 
 			string time = string.Empty;
-			int hours;
+			int amount;
 			mnu.DefaultItem = true;
 			// Parses the menu caption itself: "15 Ms" gives 15 minutes, "6 Hrs" gives 6 hours, so
 			// captions must keep the number-then-suffix form.
 			if (mnu.Text.ToUpper().EndsWith("MS"))
 			{
 				time = mnu.Text.Replace("Ms", string.Empty);
-				hours = int.Parse(time.Trim());
-				delaySpan = new TimeSpan(0, hours,0);
+				amount = int.Parse(time.Trim());
+				delaySpan = new TimeSpan(0, amount,0);
 			}
 			else if(mnu.Text.ToUpper().EndsWith("HRS"))
 			{
 				time = mnu.Text.Replace("Hrs", string.Empty);
-				hours = int.Parse(time.Trim());
-				delaySpan = new TimeSpan(hours,0,0);
+				amount = int.Parse(time.Trim());
+				delaySpan = new TimeSpan(amount,0,0);
 			}
 		}
 
