@@ -48,7 +48,7 @@ namespace DesktopDict
 		/// </summary>
 		private object wordDSLock = new object();
 		private string COLUMN_NAME = "Word";
-		private bool formExists = true;
+		private bool formVisible = true;
 		private System.Threading.Thread reminderThread = null;
 		private TimeSpan delaySpan;
 		private bool randomSelected;
@@ -380,14 +380,14 @@ namespace DesktopDict
 
 		private void ShowAndHideForm()
 		{
-			if (formExists)
+			if (formVisible)
 			{
-				formExists = false;
+				formVisible = false;
 				this.Hide();
 			}
 			else
 			{
-				formExists = true;
+				formVisible = true;
 				this.Show();
 				this.Activate();
 				txtWord.Focus();
@@ -399,7 +399,7 @@ namespace DesktopDict
 		{
 			if (e.KeyCode == Keys.Escape)
 			{
-				formExists = false;
+				formVisible = false;
 				this.Hide();
 			}
 		}
